@@ -1,0 +1,13 @@
+namespace balans_update
+{
+	using System;
+	using System.Windows.Forms;
+
+	internal static class Program
+	{
+		[STAThread]
+		private static void Main() {
+			Application.Run(new ChangeSeries());
+		}
+	}
+}
