@@ -41,18 +41,18 @@ namespace balans_update
 			if ((path != "") && File.Exists(path)) {
 				// The path already ends in ".ini", so this is the same path, and the file is
 				// rewritten in place.
-				string text = Path.ChangeExtension(path, ".ini");
+				string iniPath = Path.ChangeExtension(path, ".ini");
 				StreamReader streamReader = new StreamReader(path, Encoding.Default);
-				string text2;
-				string text3 = "";
-				while ((text2 = streamReader.ReadLine()) != null) {
+				string line;
+				string content = "";
+				while ((line = streamReader.ReadLine()) != null) {
 					// Every line that contains "CertSerial" anywhere is replaced. If no line has
 					// it, none is added.
-					if (text2.IndexOf("CertSerial") >= 0) {
-						text3 += "CertSerial=40E5 D6CF F65A 1803 0015 3DE9\r\n";
+					if (line.IndexOf("CertSerial") >= 0) {
+						content += "CertSerial=40E5 D6CF F65A 1803 0015 3DE9\r\n";
 					}
 					else {
-						text3 = text3 + text2 + "\r\n";
+						content = content + line + "\r\n";
 					}
 				}
 				// The reader must be closed before the write to the same file, or the file stays
@@ -61,7 +61,7 @@ namespace balans_update
 				try {
 					// Writing with Encoding.Default, as it was read, keeps the system ANSI code
 					// page.
-					File.WriteAllText(text, text3, Encoding.Default);
+					File.WriteAllText(iniPath, content, Encoding.Default);
 					MessageBox.Show("Обновление завершено.");
 				}
 				catch {
